@@ -818,23 +818,16 @@ namespace ObvaRix.Net
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public byte[] aucRsvExt;                        ///< chinese 保留字节                 \~english Reserved
             /// <summary>
-            /// All four arrays start at offset 0, so they are views of the same bytes. Only the
-            /// member that matches eTLType holds meaningful data. The union's size is set by its
-            /// largest member, stCXPInfo at 2048 bytes.
+            /// One marshalled 2048-byte array, the size of the largest member stCXPInfo. The other
+            /// three names are read-only views of the same bytes (Mono refuses overlapping reference
+            /// fields in an explicit layout). Only the member that matches eTLType holds meaningful
+            /// data, and ByteToStruct reads only the first SizeOf bytes of it.
             /// </summary>
-            [StructLayout(LayoutKind.Explicit)]
             public struct SciDeviceInfoUnion                      ///< chinese 数据                   \~english Device infomation
             {
-                [FieldOffset(0)]
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)480)]
-                public byte[] stGigEInfo;                      ///< chinese GigE设备信息             \~english GigE device information
-                [FieldOffset(0)]
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)577)]
-                public byte[] stUsb3Info;                      ///< chinese Usb3设备信息             \~english Usb3 device information
-                [FieldOffset(0)]
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)1032)]
-                public byte[] stCLInfo;                        ///< chinese CL设备信息               \~english CameraLink device information
-                [FieldOffset(0)]
+                public byte[] stGigEInfo { get { return stCXPInfo; } }                      ///< chinese GigE设备信息             \~english GigE device information
+                public byte[] stUsb3Info { get { return stCXPInfo; } }                      ///< chinese Usb3设备信息             \~english Usb3 device information
+                public byte[] stCLInfo { get { return stCXPInfo; } }                        ///< chinese CL设备信息               \~english CameraLink device information
                 [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)2048)]
                 public byte[] stCXPInfo;                       ///< chinese CXP设备信息              \~english CoaXPress device information
             } ;
@@ -1081,8 +1074,7 @@ namespace ObvaRix.Net
 
             // Marshal.SizeOf(BrileLinGigEInfo) is 480: 1 (status) + 64 + 32*3 + 16*2 + 6 (MAC) =
             // 199, padded to 200 for the uint fields, + 5*4 = 220, + 260 (adapter name) = 480. So
-            // it fills stGigEInfo exactly, and ByteToStruct never returns null here while the two
-            // sizes stay equal.
+            // it fits in the 2048 bytes of stGigEInfo, and ByteToStruct never returns null here.
             gigeInfo = (BrileLinGigEInfo)ByteToStruct(devInfo.unDevInfo.stGigEInfo, typeof(BrileLinGigEInfo));
 
             return BrileLinBase.BRILELIN_OK;
@@ -1103,8 +1095,8 @@ namespace ObvaRix.Net
                 return BRILELIN_E_PARAM_INVALID;
             }
 
-            // BrileLinUsb3Info is 1 + 9*64 = 577 bytes, which equals stUsb3Info. Adding or
-            // widening a field makes ByteToStruct return null, and the unboxing cast then throws.
+            // BrileLinUsb3Info is 1 + 9*64 = 577 bytes, within the 2048 of stUsb3Info. Growing it
+            // past 2048 makes ByteToStruct return null, and the unboxing cast then throws.
             u3vInfo = (BrileLinUsb3Info)ByteToStruct(devInfo.unDevInfo.stUsb3Info, typeof(BrileLinUsb3Info));
 
             return BrileLinBase.BRILELIN_OK;
@@ -1126,7 +1118,7 @@ namespace ObvaRix.Net
             }
 
              // BrileLinCLInfo is 1032 bytes: 1 + 6*64 = 385, + 2 single-byte fields = 387, padded
-             // to 388 for uCamBaud, + 4 = 392, + 6*64 = 776, + 256 = 1032. This matches stCLInfo.
+             // to 388 for uCamBaud, + 4 = 392, + 6*64 = 776, + 256 = 1032. This fits in stCLInfo.
              clInfo = (BrileLinCLInfo)ByteToStruct(devInfo.unDevInfo.stCLInfo, typeof(BrileLinCLInfo));
 
             return BrileLinBase.BRILELIN_OK;
@@ -1243,8 +1235,8 @@ namespace ObvaRix.Net
             int size = Marshal.SizeOf(type);
 
             // Only the first Marshal.SizeOf(type) bytes are read, so a longer array is fine. Each
-            // union member in BrileLinDevInfo is sized to match its struct exactly: GigE 480, USB3
-            // 577, CL 1032, CXP 2048 bytes.
+            // union member in BrileLinDevInfo is a view of the same 2048 bytes, and the structs
+            // read from it take GigE 480, USB3 577, CL 1032, CXP 2048 bytes.
             if (size > bytes.Length)
             {
                 return null;
