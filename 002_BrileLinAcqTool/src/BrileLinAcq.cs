@@ -174,11 +174,11 @@ namespace BrileLinAcqTool
                 BrileLinBase.BrileLinDevInfo stDevInfo = stDevList.astDevInfo[i];
                 BrileLinBase.BrileLinTLType eTLType = stDevInfo.eTLType;
                 string sn;
-                if (eTLType == BrileLinBase.BrileLinTLType.BrileLinTLType_GigE)
+                if (eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_GIGE)
                 {
                     sn = ((BrileLinBase.BrileLinGigEInfo)BrileLinBase.ByteToStruct(stDevInfo.unDevInfo.stGigEInfo, typeof(BrileLinBase.BrileLinGigEInfo))).aucSerialNumber;
                 }
-                if (eTLType == BrileLinBase.BrileLinTLType.BrileLinTLType_USB)
+                if (eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_USB3)
                 {
                     sn = ((BrileLinBase.BrileLinUsb3Info)BrileLinBase.ByteToStruct(stDevInfo.unDevInfo.stUsb3Info, typeof(BrileLinBase.BrileLinUsb3Info))).aucSerialNumber;
                     // Only the device whose serial number matches the saved one is opened.
@@ -484,7 +484,7 @@ namespace BrileLinAcqTool
                 // stopped and set back to one-by-one below.
                 if (!run_grabing)
                 {
-                    m_currentDev.SetGrabStrategy(BrileLinBase.BrileLinGrabStrategy.BrileLinGrabStrategy_LatestImage);
+                    m_currentDev.SetGrabStrategy(BrileLinBase.BrileLinGrabStrategy.BRILELIN_GRABSTRATEGY_LATEST);
 
                     StartGrab();
                 }
@@ -542,7 +542,7 @@ namespace BrileLinAcqTool
             if (!run_grabing)
             {
                 StopGrab();
-                m_currentDev.SetGrabStrategy(BrileLinBase.BrileLinGrabStrategy.BrileLinGrabStrategy_OneByOne);
+                m_currentDev.SetGrabStrategy(BrileLinBase.BrileLinGrabStrategy.BRILELIN_GRABSTRATEGY_ONEBYONE);
             }
             return CogToolResultConstants.Accept;
         }
@@ -566,11 +566,11 @@ namespace BrileLinAcqTool
             for (int i = 0; i < node.Count(); i++)
             {
                 BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], ref intValicType);
+                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValicType);
                 if (nRet != 0)
                 {
                     BrileLinBase.BrileLinNodeFloatVal floatValicType = new BrileLinBase.BrileLinNodeFloatVal();
-                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], ref floatValicType);
+                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
                     if (nRet != 0) continue;
 
                     mp_gain.max = (uint)floatValicType.dMax;
@@ -600,9 +600,9 @@ namespace BrileLinAcqTool
                 // Each name is written first as an integer, with the gain truncated, then as a
                 // float. The loop stops at the first success; if all attempts fail, the last error
                 // code is returned.
-                nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], (long)m_currenGain);
+                nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], (long)m_currenGain);
                 if (nRet == 0) break;
-                nRet = m_currentDev.SetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], m_currenGain);
+                nRet = m_currentDev.SetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], m_currenGain);
                 if (nRet == 0) break;
             }
             return nRet;
@@ -616,11 +616,11 @@ namespace BrileLinAcqTool
             for (int i = 0; i < node.Count(); i++)
             {
                 BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], ref intValicType);
+                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValicType);
                 if (nRet != 0)
                 {
                     BrileLinBase.BrileLinNodeFloatVal floatValicType = new BrileLinBase.BrileLinNodeFloatVal();
-                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], ref floatValicType);
+                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
                     if (nRet != 0) continue;
 
                     mp_exposuretime.max = (uint)floatValicType.dMax;
@@ -648,9 +648,9 @@ namespace BrileLinAcqTool
             {
                 // Same fallback as SetGain: integer write with truncation first, then float,
                 // across each name.
-                nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], (long)m_currenExposureTime);
+                nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], (long)m_currenExposureTime);
                 if (nRet == 0) break;
-                nRet = m_currentDev.SetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], m_currenExposureTime);
+                nRet = m_currentDev.SetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], m_currenExposureTime);
                 if (nRet == 0) break;
             }
             return nRet;
@@ -664,11 +664,11 @@ namespace BrileLinAcqTool
             for (int i = 0; i < node.Count(); i++)
             {
                 BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], ref intValicType);
+                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValicType);
                 if (nRet != 0)
                 {
                     BrileLinBase.BrileLinNodeFloatVal floatValicType = new BrileLinBase.BrileLinNodeFloatVal();
-                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, node[i], ref floatValicType);
+                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
                     if (nRet != 0) continue;
 
                     m_fps = (i == 4) ? (float)floatValicType.dVal / (float)m_height : (float)floatValicType.dVal;
@@ -685,14 +685,14 @@ namespace BrileLinAcqTool
         public uint SetWidth()
         {
             uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "Width", m_width);
+            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Width", m_width);
 
             return nRet;
         }
         public uint GetWidth()
         {
             BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "Width", ref intValicType);
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Width", ref intValicType);
             if (nRet == 0)
             {
                 m_width = intValicType.llVal;
@@ -705,7 +705,7 @@ namespace BrileLinAcqTool
         public uint SetHeight()
         {
             uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "Height", m_height);
+            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Height", m_height);
 
             return nRet;
         }
@@ -713,7 +713,7 @@ namespace BrileLinAcqTool
         public uint GetHeight()
         {
             BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "Height", ref intValicType);
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Height", ref intValicType);
             if (nRet == 0)
             {
                 mp_height.max = (uint)intValicType.llMax;
@@ -726,14 +726,14 @@ namespace BrileLinAcqTool
         public uint SetOffsetX()
         {
             uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "OffsetX", m_offsetx);
+            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetX", m_offsetx);
 
             return nRet;
         }
         public uint GetOffsetX()
         {
             BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "OffsetX", ref intValicType);
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetX", ref intValicType);
             if (nRet == 0)
             {
                 mp_offsetx.max = (uint)intValicType.llMax;
@@ -747,7 +747,7 @@ namespace BrileLinAcqTool
         public uint SetOffsetY()
         {
             uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "OffsetY", m_offsety);
+            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetY", m_offsety);
 
             return nRet;
         }
@@ -755,7 +755,7 @@ namespace BrileLinAcqTool
         public uint GetOffsetY()
         {
             BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "OffsetY", ref intValicType);
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetY", ref intValicType);
             if (nRet == 0)
             {
                 mp_offsety.max = (uint)intValicType.llMax;
@@ -769,7 +769,7 @@ namespace BrileLinAcqTool
         public uint SetTriggerSelector()
         {
             uint nRet = 0;
-            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "TriggerSelector", m_TriggerSelector);
+            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSelector", m_TriggerSelector);
 
             return nRet;
         }
@@ -777,7 +777,7 @@ namespace BrileLinAcqTool
         {
             m_trisellist.Clear();
             BrileLinBase.BrileLinNodeEnumVal enumValicType = new BrileLinBase.BrileLinNodeEnumVal();
-            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "TriggerSelector", ref enumValicType);
+            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSelector", ref enumValicType);
             if (nRet != 0)
                 return nRet;
 
@@ -795,13 +795,13 @@ namespace BrileLinAcqTool
         {
             uint nRet = 0;
             // TriggerMode 1 maps to "On"; any other value maps to "Off".
-            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "TriggerMode", m_TriggerMode == 1 ? "On" : "Off");
+            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerMode", m_TriggerMode == 1 ? "On" : "Off");
             return nRet;
         }
         public uint GetTriggerMode()
         {
             BrileLinBase.BrileLinNodeEnumVal enumValicType = new BrileLinBase.BrileLinNodeEnumVal();
-            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "TriggerMode", ref enumValicType);
+            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerMode", ref enumValicType);
             if (nRet != 0)
                 return nRet;
             for (int i = 0; i < enumValicType.uItemCount; i++)
@@ -819,7 +819,7 @@ namespace BrileLinAcqTool
         public uint SetTriggerSource()
         {
             uint nRet = 0;
-            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "TriggerSource", m_TriggerSource);
+            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSource", m_TriggerSource);
 
             return nRet;
         }
@@ -827,7 +827,7 @@ namespace BrileLinAcqTool
         {
             m_trisourcelist.Clear();
             BrileLinBase.BrileLinNodeEnumVal enumValicType = new BrileLinBase.BrileLinNodeEnumVal();
-            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "TriggerSource", ref enumValicType);
+            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSource", ref enumValicType);
             if (nRet != 0)
                 return nRet;
 
@@ -855,7 +855,7 @@ namespace BrileLinAcqTool
         }
         public uint SetTriggerCommand()
         {
-            uint nRet = m_currentDev.SetNodeCommandValueEx(BrileLinBase.BrileLinXmlType.BrileLinXmlType_Device, "TriggerSoftware");
+            uint nRet = m_currentDev.SetNodeCommandValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSoftware");
 
             return nRet;
         }
@@ -898,7 +898,7 @@ namespace BrileLinAcqTool
                 BrileLinBase.BrileLinDevInfo stDevInfo = m_stDevList.astDevInfo[i];
 
                 BrileLinBase.BrileLinTLType eTLType = stDevInfo.eTLType;
-                if (eTLType == BrileLinBase.BrileLinTLType.BrileLinTLType_GigE)
+                if (eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_GIGE)
                 {
                     BrileLinBase.BrileLinGigEInfo info = (BrileLinBase.BrileLinGigEInfo)BrileLinBase.ByteToStruct(stDevInfo.unDevInfo.stGigEInfo, typeof(BrileLinBase.BrileLinGigEInfo));
                     string model = info.aucModelName;
@@ -909,7 +909,7 @@ namespace BrileLinAcqTool
 
                     m_devnamelist.Add(devname);
                 }
-                else if (eTLType == BrileLinBase.BrileLinTLType.BrileLinTLType_USB)
+                else if (eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_USB3)
                 {
                     BrileLinBase.BrileLinUsb3Info info = (BrileLinBase.BrileLinUsb3Info)BrileLinBase.ByteToStruct(stDevInfo.unDevInfo.stUsb3Info, typeof(BrileLinBase.BrileLinUsb3Info));
                     string model = info.aucModelName;
@@ -933,7 +933,7 @@ namespace BrileLinAcqTool
             // -1 also occurs when nothing was selected before; in either case index 0 is used.
             m_currentCamIndex = (m_currentCamIndex == -1) ? 0 : m_currentCamIndex;
             m_bDeviceReady = true;
-            return BrileLinErrorCode.BrileLin_OK;
+            return BrileLinBase.BRILELIN_OK;
         }
         public bool IsSoftware()
         {
@@ -951,7 +951,7 @@ namespace BrileLinAcqTool
                 return 100100004;
             }
             string sn, name;
-            if (m_stDevList.astDevInfo[m_currentCamIndex].eTLType == BrileLinBase.BrileLinTLType.BrileLinTLType_GigE)
+            if (m_stDevList.astDevInfo[m_currentCamIndex].eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_GIGE)
             {
                 BrileLinBase.BrileLinGigEInfo info = (BrileLinBase.BrileLinGigEInfo)BrileLinBase.ByteToStruct(m_stDevList.astDevInfo[m_currentCamIndex].unDevInfo.stGigEInfo, typeof(BrileLinBase.BrileLinGigEInfo));
                 sn = info.aucSerialNumber;
@@ -982,7 +982,7 @@ namespace BrileLinAcqTool
                 if (nRet != 0)
                     return nRet;
 
-                if (m_stDevList.astDevInfo[m_currentCamIndex].eTLType == BrileLinBase.BrileLinTLType.BrileLinTLType_GigE)
+                if (m_stDevList.astDevInfo[m_currentCamIndex].eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_GIGE)
                 {
                     BrileLinBase.BrileLinGigEInfo info = (BrileLinBase.BrileLinGigEInfo)BrileLinBase.ByteToStruct(m_stDevList.astDevInfo[m_currentCamIndex].unDevInfo.stGigEInfo, typeof(BrileLinBase.BrileLinGigEInfo));
                     m_sn = info.aucSerialNumber;
@@ -1031,7 +1031,7 @@ namespace BrileLinAcqTool
             if (m_cntmap[m_sn] > 1)
             {
                 m_cntmap[m_sn]--;
-                return BrileLinErrorCode.BrileLin_OK;
+                return BrileLinBase.BRILELIN_OK;
             }
             uint nRet = 0;
             lock (cameraLock)
@@ -1108,7 +1108,7 @@ namespace BrileLinAcqTool
 
             // Incomplete frames and non-image payloads are rejected with 1 before any pixel data
             // is read.
-            if (!bIsComplete || BrileLinBase.BrileLinPayloadMode.BrileLinPayloadMode_IMAGE != ePayloadMode)
+            if (!bIsComplete || BrileLinBase.BrileLinPayloadMode.BRILELIN_PAYLOAD_MODE_2D != ePayloadMode)
                 return 1;
 
             IntPtr imagedata = IntPtr.Zero;
@@ -1119,21 +1119,21 @@ namespace BrileLinAcqTool
             Int64 nConvertedSize = 0;
             // Every mono format, packed or not, is converted to 8-bit mono. All other formats are
             // converted to 8-bit RGB.
-            m_ismono = (ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono8 ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono10 ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono12 ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono14 ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono16 ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono10Packed ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono12Packed ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono1p ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono2p ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono4p ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono8Signed ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono10p ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono12p ||
-                         ePixelType == BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono14p);
-            BrileLinBase.BrileLinPixelType ePixel = m_ismono ? BrileLinBase.BrileLinPixelType.BrileLinGvspPixelMono8 : BrileLinBase.BrileLinPixelType.BrileLinGvspPixelRGB8;
+            m_ismono = (ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono8 ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono10 ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono12 ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono14 ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono16 ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono10Packed ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono12Packed ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono1p ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono2p ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono4p ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono8s ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono10p ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono12p ||
+                         ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono14p);
+            BrileLinBase.BrileLinPixelType ePixel = m_ismono ? BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono8 : BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_RGB8;
             // First call with a null buffer only obtains the converted size; the second call fills
             // the buffer of that size.
             nRet = BrileLin.PayloadConvertImage(ref stInfo.stImgProperties, imagedata, ePixel, true, IntPtr.Zero, ref nConvertedSize);
@@ -1181,7 +1181,7 @@ namespace BrileLinAcqTool
         /// </summary>
         public void GrabProcess()
         {
-            m_currentDev.SetGrabStrategy(BrileLinBase.BrileLinGrabStrategy.BrileLinGrabStrategy_OneByOne);
+            m_currentDev.SetGrabStrategy(BrileLinBase.BrileLinGrabStrategy.BRILELIN_GRABSTRATEGY_ONEBYONE);
             while (m_bStartGrabbing)
             {
                 Run();

@@ -192,8 +192,9 @@ static void *producer(void *arg)
     Device *d = arg;
     struct timespec next;
     pthread_mutex_lock(&d->lock);
+    int generation = d->generation;
     deadline_in_us(&next, (uint64_t)bl_frame_period_us(d));
-    while (d->grabbing) {
+    while (d->grabbing && generation == d->generation) {
         if (bl_int(d, "TriggerMode") == 1) {
             if (d->triggers == 0) {
                 pthread_cond_wait(&d->cond, &d->lock);
@@ -237,6 +238,7 @@ static void *producer(void *arg)
 void bl_start_grab(Device *d)
 {
     d->grabbing = 1;
+    d->generation++;
     d->queued = 0;
     d->triggers = 0;
     pthread_create(&d->producer, NULL, producer, d);
@@ -244,12 +246,13 @@ void bl_start_grab(Device *d)
 
 void bl_stop_grab(Device *d)
 {
+    pthread_t producer = d->producer;
     if (!d->grabbing) return;
     d->grabbing = 0;
     pthread_cond_broadcast(&d->cond);
-    if (!pthread_equal(pthread_self(), d->producer)) {
-        pthread_mutex_unlock(&d->lock);
-        pthread_join(d->producer, NULL);
+    if (!pthread_equal(pthread_self(), producer)) {
+        pthread_mutex_unlock(&d->lock); /* another thread may start grabbing meanwhile */
+        pthread_join(producer, NULL);
         pthread_mutex_lock(&d->lock);
     }
     d->queued = 0;

@@ -117,6 +117,7 @@ typedef struct Device {
     int queued;
     uint64_t produced, delivered, bytes, thrown;
     pthread_t producer;
+    int generation; /* of the producer, so that one left over from a stop ends */
     EventCb eventCb; void *eventUser;
     PayloadCb payloadCb; void *payloadUser; int autoFree;
     FILE *record;

@@ -430,8 +430,6 @@ namespace ObvaRixNet.Tests
         public void L10_payload_properties_data_and_chunks_follow_the_camera()
         {
             var dev = Open(GigE);
-            dev.SetNodeIntValue("Width", 64);
-            dev.SetNodeIntValue("Height", 32);
             dev.SetNodeFloatValue("ExposureTime", 2500);
             IntPtr dim = GrabOne(dev);
             dev.StopGrabbing();
@@ -443,17 +441,17 @@ namespace ObvaRixNet.Tests
             Assert.True(props.bIsComplete);
             Assert.Equal(BrileLinPayloadMode.BRILELIN_PAYLOAD_MODE_2D, props.ePayloadMode);
             Assert.Equal(BrileLinPixelType.BRILELIN_PIXEL_Mono8, props.stImgProperties.ePixelType);
-            Assert.Equal(64ul, props.stImgProperties.ullWidth);
+            Assert.Equal(640ul, props.stImgProperties.ullWidth);
             var ex = new BrileLinPayloadPropertiesEx();
             Assert.Equal(BRILELIN_OK, BrileLin.PayloadGetPropertiesEx(bright, ref ex));
             Assert.Equal(5000f, ex.fExposure);
-            Assert.Equal(32ul, ex.ullHeight);
+            Assert.Equal(480ul, ex.ullHeight);
             Assert.Equal(props.ullFrameID, ex.ullFrameID);
 
-            byte[] a = ImageBytes(dim, 64 * 32), b = ImageBytes(bright, 64 * 32);
+            byte[] a = ImageBytes(dim, 640 * 480), b = ImageBytes(bright, 640 * 480);
             double sumA = 0, sumB = 0;
             for (int n = 0; n < a.Length; n++) { sumA += a[n]; sumB += b[n]; }
-            Assert.InRange(sumB / sumA, 1.5, 2.5);
+            Assert.InRange(sumB / sumA, 1.9, 2.1);
 
             var chunks = new BrileLinChunkDataList();
             Assert.Equal(BRILELIN_OK, BrileLin.PayloadGetChunkList(bright, ref chunks));
