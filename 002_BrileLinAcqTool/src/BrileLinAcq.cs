@@ -173,7 +173,7 @@ namespace BrileLinAcqTool
             {
                 BrileLinBase.BrileLinDevInfo stDevInfo = stDevList.astDevInfo[i];
                 BrileLinBase.BrileLinTLType eTLType = stDevInfo.eTLType;
-                string sn;
+                string sn = "";
                 if (eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_GIGE)
                 {
                     sn = ((BrileLinBase.BrileLinGigEInfo)BrileLinBase.ByteToStruct(stDevInfo.unDevInfo.stGigEInfo, typeof(BrileLinBase.BrileLinGigEInfo))).aucSerialNumber;
@@ -181,19 +181,30 @@ namespace BrileLinAcqTool
                 if (eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_USB3)
                 {
                     sn = ((BrileLinBase.BrileLinUsb3Info)BrileLinBase.ByteToStruct(stDevInfo.unDevInfo.stUsb3Info, typeof(BrileLinBase.BrileLinUsb3Info))).aucSerialNumber;
-                    // Only the device whose serial number matches the saved one is opened.
-                    if (sn != m_sn) continue;
-
-                    uint nRet = ((BrileLinBase)m_currentDev).CreateDevice(ref stDevInfo);
-                    uint nRet2 = m_currentDev.OpenDevice();
-
-                    // The search stops as soon as either create or open returns 0. Otherwise the
-                    // tool is marked not opened.
-                    if (nRet == 0 || nRet2 == 0) break;
-                    m_bDeviceOpened = false;
-                    return;
                 }
+                // Only the device whose serial number matches the saved one is opened.
+                if (sn != m_sn) continue;
 
+                // As in OpenDevice, a camera another tool already opened shares its handle and count.
+                if (m_handlemap.ContainsKey(sn))
+                {
+                    m_currentDev = m_handlemap[sn];
+                    m_cntmap[sn]++;
+                    break;
+                }
+                uint nRet = ((BrileLinBase)m_currentDev).CreateDevice(ref stDevInfo);
+                uint nRet2 = m_currentDev.OpenDevice();
+
+                // The search stops once both create and open return 0, and the handle is registered
+                // with a count of 1. Otherwise the tool is marked not opened.
+                if (nRet == 0 && nRet2 == 0)
+                {
+                    m_handlemap.Add(sn, m_currentDev);
+                    m_cntmap.Add(sn, 1);
+                    break;
+                }
+                m_bDeviceOpened = false;
+                return;
             }
         }
         protected override Object Clone()
@@ -671,12 +682,12 @@ namespace BrileLinAcqTool
                     nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
                     if (nRet != 0) continue;
 
-                    m_fps = (i == 4) ? (float)floatValicType.dVal / (float)m_height : (float)floatValicType.dVal;
+                    m_fps = (i == 3) ? (float)floatValicType.dVal / (float)m_height : (float)floatValicType.dVal;
                     break;
                 }
                 else
                 {
-                    m_fps = (i == 4) ? intValicType.llVal / m_height : intValicType.llVal;
+                    m_fps = (i == 3) ? intValicType.llVal / m_height : intValicType.llVal;
                     break;
                 }
             }
@@ -1006,9 +1017,10 @@ namespace BrileLinAcqTool
             // simply leaves its field unchanged.
             GetGain();
             GetExposureTime();
-            GetFps();
             GetWidth();
             GetHeight();
+            // After GetHeight: a line-scan camera's frame rate is its line rate over the height.
+            GetFps();
             GetOffsetX();
             GetOffsetY();
             GetTriggerMode();

@@ -327,5 +327,44 @@ namespace BrileLinAcqTool.Tests
             Click(editor, "Close");
             Assert.Equal("No camera open", All<Label>(editor).Single(l => l.Text.StartsWith("No camera")).Text);
         }
+
+        [Fact]
+        public void Line_scan_frame_rate_is_the_line_rate_over_the_height()
+        {
+            var tool = NewTool();
+            OpenCamera(tool, 2);
+            var lineRate = new BrileLinBase.BrileLinNodeFloatVal();
+            Assert.Equal(0u, tool.m_currentDev.GetNodeFloatValue("AcquisitionMaxLineRate", ref lineRate));
+            Assert.Equal(512, tool.Height);
+            Assert.Equal((float)lineRate.dVal / 512, tool.FrameRate, 3);
+        }
+
+        [Fact]
+        public void Tool_saved_with_its_gige_camera_open_reopens_it_shared_and_counted()
+        {
+            var tool = NewTool();
+            var editor = OpenCamera(tool, GigE);
+            string file = Path.GetTempFileName();
+            CogSerializer.SaveObjectToFile(tool, file);
+            Click(editor, "Close");
+            var loaded = (BrileLinAcq)CogSerializer.LoadObjectFromFile(file);
+            tools.Add(loaded);
+            File.Delete(file);
+            Assert.True(loaded.m_currentDev.IsDeviceOpened());
+            loaded.Run();
+            Assert.Equal(CogToolResultConstants.Accept, loaded.LastRunResult);
+            Assert.IsType<CogImage8Grey>(loaded.OutputImage);
+
+            var second = NewTool();
+            OpenCamera(second, GigE);
+            Assert.Same(loaded.m_currentDev, second.m_currentDev);
+            BrileLin device = loaded.m_currentDev;
+            loaded.Dispose();
+            tools.Remove(loaded);
+            Assert.True(device.IsDeviceOpened());
+            second.Dispose();
+            tools.Remove(second);
+            Assert.False(device.IsDeviceOpened());
+        }
     }
 }
