@@ -205,10 +205,14 @@ namespace BrileLinAcqTool
             FillSettings();
         }
 
+        /// <summary>
+        /// A tool loaded from a file has its values but not yet the camera's ranges: the value
+        /// widens the range until the next read.
+        /// </summary>
         private static void SetRange(NumericUpDown box, BrileLinAcq.ParamInfo range, double value)
         {
-            box.Minimum = range.min;
-            box.Maximum = Math.Max(range.min, range.max);
+            box.Minimum = Math.Min(range.min, (decimal)value);
+            box.Maximum = Math.Max(Math.Max(range.min, range.max), (decimal)value);
             box.Increment = range.step > 0 ? (decimal)range.step : 1;
             box.Value = Math.Min(box.Maximum, Math.Max(box.Minimum, (decimal)value));
         }
