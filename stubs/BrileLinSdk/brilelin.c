@@ -65,6 +65,14 @@ static uint32_t unlock(Device *d, uint32_t ret)
     return ret;
 }
 
+/* lock_open, for a node tree that the device has */
+static uint32_t lock_tree(void *h, int xml, Device **pd)
+{
+    uint32_t ret = lock_open(h, pd);
+    if (ret == BL_OK && (xml < 0 || xml > 31 || !((*pd)->xmlMask >> xml & 1))) ret = unlock(*pd, BL_E_NODE_XML_TYPE);
+    return ret;
+}
+
 API uint32_t BrileLinGetSDKVersion(void)
 {
     return STUB_SDK_VERSION;
@@ -286,11 +294,10 @@ static void refresh(Device *d)
 static uint32_t lock_node(void *h, int xml, const char *key, int type, int access, Device **pd, Node **pn)
 {
     Device *d;
-    uint32_t ret = lock_open(h, &d);
+    uint32_t ret = lock_tree(h, xml, &d);
     if (ret) return ret;
     Node *n = bl_node(d, xml, key);
-    if (xml < 0 || xml > 31 || !(d->xmlMask >> xml & 1)) ret = BL_E_NODE_XML_TYPE;
-    else if (xml == XML_CAMERA && d->cam->tl == TL_CL && !d->clOpened) ret = BL_E_NOT_OPEN;
+    if (xml == XML_CAMERA && d->cam->tl == TL_CL && !d->clOpened) ret = BL_E_NOT_OPEN;
     else if (!n) ret = BL_E_NODE_NAME_INVALID;
     else if (type && n->type != type) ret = BL_E_NODE_TYPE_UNMATCH;
     else if (access == ACC_RO && n->access == ACC_WO) ret = BL_E_NODE_READ_FORBIDDEN;
@@ -467,9 +474,8 @@ API uint32_t BrileLinSetNodeCommandValueEx(void *h, int xml, const char *key)
 API uint32_t BrileLinGetNodesEx(void *h, int xml, NodeInfo *nodes, uint32_t *count)
 {
     Device *d;
-    uint32_t ret = lock_open(h, &d);
+    uint32_t ret = lock_tree(h, xml, &d);
     if (ret) return ret;
-    if (xml < 0 || xml > 31 || !(d->xmlMask >> xml & 1)) return unlock(d, BL_E_NODE_XML_TYPE);
     uint32_t found = 0;
     for (int i = 0; i < d->nodeCount; i++) {
         Node *n = &d->nodes[i];
@@ -533,9 +539,8 @@ API uint32_t BrileLinGetNodeAccessModeEx(void *h, int xml, const char *key, int3
 API uint32_t BrileLinFeatureSaveEx(void *h, int xml, const char *file)
 {
     Device *d;
-    uint32_t ret = lock_open(h, &d);
+    uint32_t ret = lock_tree(h, xml, &d);
     if (ret) return ret;
-    if (xml < 0 || xml > 31 || !(d->xmlMask >> xml & 1)) return unlock(d, BL_E_NODE_XML_TYPE);
     FILE *f = file ? fopen(file, "w") : NULL;
     if (!f) return unlock(d, BL_E_FILE_OPEN_FAILED);
     for (int i = 0; i < d->nodeCount; i++) {
@@ -555,9 +560,8 @@ API uint32_t BrileLinFeatureSaveEx(void *h, int xml, const char *file)
 API uint32_t BrileLinFeatureLoadEx(void *h, int xml, const char *file)
 {
     Device *d;
-    uint32_t ret = lock_open(h, &d);
+    uint32_t ret = lock_tree(h, xml, &d);
     if (ret) return ret;
-    if (xml < 0 || xml > 31 || !(d->xmlMask >> xml & 1)) return unlock(d, BL_E_NODE_XML_TYPE);
     FILE *f = file ? fopen(file, "r") : NULL;
     if (!f) return unlock(d, BL_E_FILE_OPEN_FAILED);
     char line[1200];
