@@ -539,10 +539,10 @@ namespace ObvaRix.Net
             }
             else
             {
-                // Every pixel type that is not in the mono list above is converted to RGB8. The
-                // first call with a null destination only queries the size.
-                ret = PayloadConvertImage(ref attr.stImgProperties, imgDataPtr, BrileLinPixelType.BRILELIN_PIXEL_RGB8, true, IntPtr.Zero, ref imgSize);
-                // If the RGB size query fails, nothing is converted, and the method still returns
+                // Every pixel type that is not in the mono list above is converted to BGR8, the byte
+                // order of a 24bpp bitmap. The first call with a null destination only queries the size.
+                ret = PayloadConvertImage(ref attr.stImgProperties, imgDataPtr, BrileLinPixelType.BRILELIN_PIXEL_BGR8, true, IntPtr.Zero, ref imgSize);
+                // If the BGR size query fails, nothing is converted, and the method still returns
                 // 0 at the end.
                 if (0 == ret)
                 {
@@ -550,7 +550,7 @@ namespace ObvaRix.Net
                     IntPtr imgConvertedDataPtr = Marshal.AllocHGlobal((Int32)imgSize);
                     try
                     {
-                        ret = PayloadConvertImage(ref attr.stImgProperties, imgDataPtr, BrileLinPixelType.BRILELIN_PIXEL_RGB8, true, imgConvertedDataPtr, ref imgSize);
+                        ret = PayloadConvertImage(ref attr.stImgProperties, imgDataPtr, BrileLinPixelType.BRILELIN_PIXEL_BGR8, true, imgConvertedDataPtr, ref imgSize);
                         if (ret == 0)
                         {
                             byte[] bytes = new byte[imgSize];

@@ -515,7 +515,9 @@ namespace ObvaRixNet.Tests
             Assert.Equal(BRILELIN_OK, BrileLin.PayloadToBitmap(payload, ref rgb));
             Assert.Equal(PixelFormat.Format24bppRgb, rgb.PixelFormat);
             Assert.Equal(new Size(800, 600), rgb.Size);
-            Assert.NotEqual(rgb.GetPixel(10, 10), rgb.GetPixel(700, 500));
+            raw = ImageBytes(payload, 800 * 600 * 3); // RGB8
+            Color pixel = rgb.GetPixel(700, 500);
+            Assert.Equal(new[] { raw[(500 * 800 + 700) * 3], raw[(500 * 800 + 700) * 3 + 1], raw[(500 * 800 + 700) * 3 + 2] }, new[] { pixel.R, pixel.G, pixel.B });
             colour.FreePayload(payload);
         }
 
