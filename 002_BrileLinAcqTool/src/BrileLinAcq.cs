@@ -1130,7 +1130,7 @@ namespace BrileLinAcqTool
 
             Int64 nConvertedSize = 0;
             // Every mono format, packed or not, is converted to 8-bit mono. All other formats are
-            // converted to 8-bit RGB.
+            // converted to 8-bit BGR, the byte order of a 24bpp bitmap.
             m_ismono = (ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono8 ||
                          ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono10 ||
                          ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono12 ||
@@ -1145,7 +1145,7 @@ namespace BrileLinAcqTool
                          ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono10p ||
                          ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono12p ||
                          ePixelType == BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono14p);
-            BrileLinBase.BrileLinPixelType ePixel = m_ismono ? BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono8 : BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_RGB8;
+            BrileLinBase.BrileLinPixelType ePixel = m_ismono ? BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_Mono8 : BrileLinBase.BrileLinPixelType.BRILELIN_PIXEL_BGR8;
             // First call with a null buffer only obtains the converted size; the second call fills
             // the buffer of that size.
             nRet = BrileLin.PayloadConvertImage(ref stInfo.stImgProperties, imagedata, ePixel, true, IntPtr.Zero, ref nConvertedSize);

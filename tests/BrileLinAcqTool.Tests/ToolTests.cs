@@ -216,6 +216,19 @@ namespace BrileLinAcqTool.Tests
             Assert.IsType<CogImage24PlanarColor>(tool.OutputImage);
             Assert.NotSame(InputImage(tool), tool.OutputImage);
             Assert.NotSame(((ICogImage)InputImage(tool)).ToBitmap(), tool.OutputImage.ToBitmap());
+
+            // The run's conversion keeps the camera's channels (RGB8).
+            IntPtr payload = IntPtr.Zero, data = IntPtr.Zero;
+            tool.m_currentDev.StartGrabbing();
+            Assert.Equal(0u, tool.m_currentDev.Grab(ref payload));
+            Assert.Equal(0u, BrileLin.PayloadGetImageData(payload, ref data));
+            var raw = new byte[3];
+            System.Runtime.InteropServices.Marshal.Copy(data + (500 * 800 + 700) * 3, raw, 0, 3);
+            Assert.Equal(0u, tool.GetConvertedInfo(payload));
+            tool.m_currentDev.FreePayload(payload);
+            tool.m_currentDev.StopGrabbing();
+            Color pixel = tool.m_bitimage.GetPixel(700, 500);
+            Assert.Equal(raw, new[] { pixel.R, pixel.G, pixel.B });
         }
 
         [Fact]
