@@ -185,16 +185,14 @@ namespace BrileLinAcqTool
         }
 
         /// <summary>
-        /// Applies a setting the user changed and shows the camera's refusal; then reads back what
+        /// Applies a setting the user changed and shows whether the camera took it; then reads back what
         /// follows from it (ranges, frame rate).
         /// </summary>
         private void Apply(Func<uint> set)
         {
             if (m_filling || m_subject == null || !m_subject.IsDeviceOpened)
                 return;
-            uint nRet = set();
-            if (nRet != 0)
-                ShowCode("Set", nRet);
+            ShowCode("Set", set());
             m_subject.GetWidth();
             m_subject.GetHeight();
             m_subject.GetOffsetX();

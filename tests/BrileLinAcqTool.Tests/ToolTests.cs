@@ -160,10 +160,11 @@ namespace BrileLinAcqTool.Tests
             Assert.Equal(1, e.llVal);
             Assert.False(All<Button>(editor).Single(b => b.Text == "Software trigger").Enabled);
 
-            tool.Width = 321;
-            Assert.Equal(BrileLinBase.BRILELIN_E_NODE_VALUE, tool.SetWidth());
-            Assert.Equal(0u, tool.GetWidth());
+            boxes[2].Value = 321;
+            Assert.Equal("Set failed: " + BrileLinBase.BRILELIN_E_NODE_VALUE, Status(editor));
             Assert.Equal(320, tool.Width);
+            boxes[2].Value = 256;
+            Assert.Equal("Set: OK", Status(editor));
         }
 
         [Fact]
