@@ -514,6 +514,7 @@ namespace BrileLinAcqTool
                 if (nRet != 0)
                 {
                     message = "Grab Image Fail:  " + nRet.ToString();
+                    EndSingleShot();
                     return CogToolResultConstants.Accept - 1;
                 }
 
@@ -526,6 +527,7 @@ namespace BrileLinAcqTool
             {
                 m_currentDev.FreePayload(payload);
                 message = "GetConvertedInfo Fail:  " + nRet.ToString();
+                EndSingleShot();
                 return CogToolResultConstants.Accept - 1;
             }
 
@@ -550,12 +552,21 @@ namespace BrileLinAcqTool
 
             m_currentDev.FreePayload(payload);
 
+            EndSingleShot();
+            return CogToolResultConstants.Accept;
+        }
+
+        /// <summary>
+        /// Ends a single-shot run, whether it succeeded or failed: the acquisition started for it is
+        /// stopped and the strategy set back to one-by-one.
+        /// </summary>
+        private void EndSingleShot()
+        {
             if (!run_grabing)
             {
                 StopGrab();
                 m_currentDev.SetGrabStrategy(BrileLinBase.BrileLinGrabStrategy.BRILELIN_GRABSTRATEGY_ONEBYONE);
             }
-            return CogToolResultConstants.Accept;
         }
 
         #region Private

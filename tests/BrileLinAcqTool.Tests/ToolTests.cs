@@ -202,6 +202,10 @@ namespace BrileLinAcqTool.Tests
             Click(editor, "Run");
             Assert.Equal(CogToolResultConstants.Accept - 1, tool.LastRunResult);
             Assert.Equal("Grab Image Fail:  " + BrileLinBase.BRILELIN_E_GRAB_TIMEOUT, tool.LastRunMessage);
+            Assert.False(tool.m_currentDev.IsGrabbing());
+            All<NumericUpDown>(editor).ElementAt(2).Value = 320;
+            Assert.Equal("Set: OK", Status(editor));
+            Assert.Equal(320, tool.Width);
         }
 
         [Fact]
