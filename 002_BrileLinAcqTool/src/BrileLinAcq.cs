@@ -190,22 +190,23 @@ namespace BrileLinAcqTool
                 {
                     m_currentDev = m_handlemap[sn];
                     m_cntmap[sn]++;
-                    break;
+                    return;
                 }
                 uint nRet = ((BrileLinBase)m_currentDev).CreateDevice(ref stDevInfo);
                 uint nRet2 = m_currentDev.OpenDevice();
 
                 // The search stops once both create and open return 0, and the handle is registered
-                // with a count of 1. Otherwise the tool is marked not opened.
+                // with a count of 1. Otherwise, or when no serial matches, the tool is marked not opened.
                 if (nRet == 0 && nRet2 == 0)
                 {
                     m_handlemap.Add(sn, m_currentDev);
                     m_cntmap.Add(sn, 1);
-                    break;
+                    return;
                 }
                 m_bDeviceOpened = false;
                 return;
             }
+            m_bDeviceOpened = false;
         }
         protected override Object Clone()
         {

@@ -362,9 +362,17 @@ namespace BrileLinAcqTool.Tests
         {
             var tool = NewTool();
             var editor = OpenCamera(tool, GigE);
-            string file = Path.GetTempFileName();
+            string file = Path.GetTempFileName(), elsewhere = Path.GetTempFileName();
             CogSerializer.SaveObjectToFile(tool, file);
+            tool.CameraSn = "XX9999"; // a camera that is not here
+            CogSerializer.SaveObjectToFile(tool, elsewhere);
+            tool.CameraSn = "GE0001";
             Click(editor, "Close");
+            var notHere = (BrileLinAcq)CogSerializer.LoadObjectFromFile(elsewhere);
+            File.Delete(elsewhere);
+            Assert.False(notHere.IsDeviceOpened);
+            notHere.Dispose();
+
             var loaded = (BrileLinAcq)CogSerializer.LoadObjectFromFile(file);
             tools.Add(loaded);
             File.Delete(file);
