@@ -517,7 +517,8 @@ namespace ObvaRixNet.Tests
             Assert.Equal(new Size(800, 600), rgb.Size);
             raw = ImageBytes(payload, 800 * 600 * 3); // RGB8
             Color pixel = rgb.GetPixel(700, 500);
-            Assert.Equal(new[] { raw[(500 * 800 + 700) * 3], raw[(500 * 800 + 700) * 3 + 1], raw[(500 * 800 + 700) * 3 + 2] }, new[] { pixel.R, pixel.G, pixel.B });
+            int at = (500 * 800 + 700) * 3;
+            Assert.Equal(new[] { raw[at], raw[at + 1], raw[at + 2] }, new[] { pixel.R, pixel.G, pixel.B });
             colour.FreePayload(payload);
         }
 
