@@ -475,9 +475,8 @@ namespace ObvaRix.Net
                 ret = PayloadConvertImage(ref attr.stImgProperties, imgDataPtr, BrileLinPixelType.BRILELIN_PIXEL_Mono8, true, IntPtr.Zero, ref imgSize);
                 if (ret != 0)
                 {
-                    // A failed size query returns 0, not the error code, and bitmapImg is left as
-                    // it was, so callers cannot tell this case from success.
-                    return 0;
+                    // A failed size query returns its error code, and bitmapImg is left as it was.
+                    return ret;
                 }
 
                 // malloc image
@@ -493,42 +492,43 @@ namespace ObvaRix.Net
                         Marshal.Copy(imgConvertedDataPtr, bytes, 0, (Int32)imgSize);
 
                         // The bitmap takes its size from the payload properties, and both 64-bit
-                        // values are narrowed to Int32.
-                        bitmapImg = new Bitmap(
+                        // values are narrowed to Int32. It replaces bitmapImg only once it is whole.
+                        Bitmap bitmap = new Bitmap(
                             (Int32)width,
                             (Int32)height,
                             PixelFormat.Format8bppIndexed
                             );
 
                         BitmapData bitmapData =
-                            bitmapImg.LockBits(
+                            bitmap.LockBits(
                             new Rectangle((Int32)0, (Int32)0, (Int32)width, (Int32)height),
                             ImageLockMode.WriteOnly,
                             PixelFormat.Format8bppIndexed
                             );
 
-                        // The converted bytes are copied in one block from Scan0, which assumes
-                        // the bitmap stride equals the width. GDI+ pads each row to a multiple of
-                        // 4 bytes, so a width of 641 gives a stride of 644, and the rows would
-                        // shift.
-                        Marshal.Copy(bytes, (Int32)0, bitmapData.Scan0, (Int32)imgSize);
-                        bitmapImg.UnlockBits(bitmapData);
+                        // The converted bytes are copied a row at a time: GDI+ pads each row to a
+                        // multiple of 4 bytes, so a width of 641 gives a stride of 644.
+                        for (Int32 y = 0; y < (Int32)height; y++)
+                            Marshal.Copy(bytes, y * (Int32)width, bitmapData.Scan0 + y * bitmapData.Stride, (Int32)width);
+                        bitmap.UnlockBits(bitmapData);
 
                         // An 8bpp indexed bitmap starts with a palette that is not a grey ramp, so
                         // each index i is mapped to the grey value (i, i, i) for the bytes to show
                         // as grey levels.
-                        ColorPalette pal = bitmapImg.Palette;
+                        ColorPalette pal = bitmap.Palette;
                         for (int i = 0; i < 256; i++)
                         {
                             pal.Entries[i] = Color.FromArgb(i, i, i);
                         }
                         // Palette returns a copy, so the edited palette only takes effect when it
                         // is assigned back.
-                        bitmapImg.Palette = pal;
+                        bitmap.Palette = pal;
+                        bitmapImg = bitmap;
                     }
                 }
                 catch (System.Exception)
                 {
+                    ret = BRILELIN_E_UNKNOWN;
                 }
                 finally
                 {
@@ -542,8 +542,8 @@ namespace ObvaRix.Net
                 // Every pixel type that is not in the mono list above is converted to BGR8, the byte
                 // order of a 24bpp bitmap. The first call with a null destination only queries the size.
                 ret = PayloadConvertImage(ref attr.stImgProperties, imgDataPtr, BrileLinPixelType.BRILELIN_PIXEL_BGR8, true, IntPtr.Zero, ref imgSize);
-                // If the BGR size query fails, nothing is converted, and the method still returns
-                // 0 at the end.
+                // If the BGR size query fails, nothing is converted, and its error code is
+                // returned at the end.
                 if (0 == ret)
                 {
                     // malloc image
@@ -556,22 +556,25 @@ namespace ObvaRix.Net
                             byte[] bytes = new byte[imgSize];
                             Marshal.Copy(imgConvertedDataPtr, bytes, 0, (Int32)imgSize);
 
-                            // 3-channel image
-                            bitmapImg = new Bitmap((Int32)width, (Int32)height, PixelFormat.Format24bppRgb);
+                            // 3-channel image, copied a row at a time into the padded stride
+                            Bitmap bitmap = new Bitmap((Int32)width, (Int32)height, PixelFormat.Format24bppRgb);
 
                             BitmapData bitmapData =
-                                bitmapImg.LockBits(
+                                bitmap.LockBits(
                                 new Rectangle((Int32)0, (Int32)0, (Int32)width, (Int32)height),
                                 ImageLockMode.WriteOnly,
                                 PixelFormat.Format24bppRgb
                                 );
 
-                            Marshal.Copy(bytes, (Int32)0, bitmapData.Scan0, (Int32)imgSize);
-                            bitmapImg.UnlockBits(bitmapData);
+                            for (Int32 y = 0; y < (Int32)height; y++)
+                                Marshal.Copy(bytes, y * (Int32)width * 3, bitmapData.Scan0 + y * bitmapData.Stride, (Int32)width * 3);
+                            bitmap.UnlockBits(bitmapData);
+                            bitmapImg = bitmap;
                         }
                     }
                     catch (System.Exception)
                     {
+                        ret = BRILELIN_E_UNKNOWN;
                     }
                     finally
                     {
@@ -580,9 +583,9 @@ namespace ObvaRix.Net
                 }
             }
 
-            // After the early checks, every path reaches here with 0, whether or not a bitmap was
-            // produced.
-            return 0;
+            // Every path reaches here with 0 only when a bitmap was produced; otherwise with the
+            // failed conversion's code, or BRILELIN_E_UNKNOWN when building the bitmap threw.
+            return ret;
         }
 
         public static uint PayloadGetChunkList(IntPtr pvPayload, ref BrileLinChunkDataList pstChunkDataList)

@@ -137,7 +137,7 @@ static void add_nodes(Device *d)
 {
     Camera *c = d->cam;
     int ls = c->devType == DEV_LS, color = c->pixelFormat != PIX_MONO8;
-    add_int(d, "Width", c->sensorW, 16, c->sensorW, 8);
+    add_int(d, "Width", c->sensorW, 16, c->sensorW, 2);
     add_int(d, "Height", ls ? 512 : c->sensorH, 16, c->sensorH, 2);
     add_int(d, "OffsetX", 0, 0, 0, 8);
     add_int(d, "OffsetY", 0, 0, 0, 2);

@@ -499,25 +499,28 @@ namespace ObvaRixNet.Tests
         [Fact]
         public void L12_payload_to_bitmap_grey_for_mono_and_24_bit_for_colour()
         {
+            // widths whose rows do not fill the bitmap's stride, a multiple of four bytes
             var mono = Open(GigE);
+            mono.SetNodeIntValue("Width", 638);
             IntPtr payload = GrabOne(mono);
-            byte[] raw = ImageBytes(payload, 640 * 480);
+            byte[] raw = ImageBytes(payload, 638 * 480);
             Bitmap grey = null;
             Assert.Equal(BRILELIN_OK, BrileLin.PayloadToBitmap(payload, ref grey));
             Assert.Equal(PixelFormat.Format8bppIndexed, grey.PixelFormat);
             Assert.Equal(Color.FromArgb(200, 200, 200).ToArgb(), grey.Palette.Entries[200].ToArgb());
-            Assert.Equal(raw[5 * 640 + 7], grey.GetPixel(7, 5).R);
+            Assert.Equal(raw[5 * 638 + 7], grey.GetPixel(7, 5).R);
             mono.FreePayload(payload);
 
             var colour = Open(Usb3);
+            colour.SetNodeIntValue("Width", 798);
             payload = GrabOne(colour);
             Bitmap rgb = null;
             Assert.Equal(BRILELIN_OK, BrileLin.PayloadToBitmap(payload, ref rgb));
             Assert.Equal(PixelFormat.Format24bppRgb, rgb.PixelFormat);
-            Assert.Equal(new Size(800, 600), rgb.Size);
-            raw = ImageBytes(payload, 800 * 600 * 3); // RGB8
+            Assert.Equal(new Size(798, 600), rgb.Size);
+            raw = ImageBytes(payload, 798 * 600 * 3); // RGB8
             Color pixel = rgb.GetPixel(700, 500);
-            int at = (500 * 800 + 700) * 3;
+            int at = (500 * 798 + 700) * 3;
             Assert.Equal(new[] { raw[at], raw[at + 1], raw[at + 2] }, new[] { pixel.R, pixel.G, pixel.B });
             colour.FreePayload(payload);
         }
