@@ -658,8 +658,9 @@ namespace ObvaRix.Net
             ret = BrileLinPayloadConvertImage(ref imgAttr, srcImg, outType, zoom, outImg, ref outSize);
             if (0 != ret)
             {
-                // If the second conversion fails, the buffer allocated above is not freed before
+                // If the second conversion fails, the buffer allocated above is freed before
                 // returning zero.
+                Marshal.FreeHGlobal(outImg);
                 return IntPtr.Zero;
             }
 
@@ -689,6 +690,7 @@ namespace ObvaRix.Net
             ret = BrileLinPayloadConvertImageEx(ref imgAttr, srcImg, outType, zoom, algorithmType, outImg, ref outSize);
             if (0 != ret)
             {
+                Marshal.FreeHGlobal(outImg);
                 return IntPtr.Zero;
             }
 
