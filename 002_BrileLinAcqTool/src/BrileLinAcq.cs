@@ -1174,7 +1174,10 @@ namespace BrileLinAcqTool
                 Bitmap bitmap = new Bitmap((int)nWidth, (int)nHeight, m_ismono ? PixelFormat.Format8bppIndexed : PixelFormat.Format24bppRgb);
 
                 BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, (int)nWidth, (int)nHeight), ImageLockMode.WriteOnly, m_ismono ? PixelFormat.Format8bppIndexed : PixelFormat.Format24bppRgb);
-                Marshal.Copy(Rgb8Data, 0, data.Scan0, (int)nConvertedSize);
+                // Copied a row at a time, since each bitmap row is padded to a multiple of 4 bytes.
+                int nRowSize = (int)nWidth * (m_ismono ? 1 : 3);
+                for (int y = 0; y < (int)nHeight; y++)
+                    Marshal.Copy(Rgb8Data, y * nRowSize, data.Scan0 + y * data.Stride, nRowSize);
                 bitmap.UnlockBits(data);
 
                 // An 8bpp indexed bitmap does not start with a grey palette, so entries 0 to 255

@@ -222,13 +222,15 @@ namespace BrileLinAcqTool.Tests
             Assert.NotSame(InputImage(tool), tool.OutputImage);
             Assert.NotSame(((ICogImage)InputImage(tool)).ToBitmap(), tool.OutputImage.ToBitmap());
 
-            // The run's conversion keeps the camera's channels (RGB8).
+            // The run's conversion keeps the camera's channels (RGB8), on rows of 798 * 3 bytes that
+            // do not fill the bitmap's stride.
+            All<NumericUpDown>(editor).ElementAt(2).Value = 798;
             IntPtr payload = IntPtr.Zero, data = IntPtr.Zero;
             tool.m_currentDev.StartGrabbing();
             Assert.Equal(0u, tool.m_currentDev.Grab(ref payload));
             Assert.Equal(0u, BrileLin.PayloadGetImageData(payload, ref data));
             var raw = new byte[3];
-            System.Runtime.InteropServices.Marshal.Copy(data + (500 * 800 + 700) * 3, raw, 0, 3);
+            System.Runtime.InteropServices.Marshal.Copy(data + (500 * 798 + 700) * 3, raw, 0, 3);
             Assert.Equal(0u, tool.GetConvertedInfo(payload));
             tool.m_currentDev.FreePayload(payload);
             tool.m_currentDev.StopGrabbing();
