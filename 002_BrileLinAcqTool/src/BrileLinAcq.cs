@@ -1193,7 +1193,10 @@ namespace BrileLinAcqTool
                 }
 
                 // The bitmap is replaced only when conversion succeeded; on failure the previous
-                // m_bitimage is kept.
+                // m_bitimage is kept. The images of earlier runs hold their own pixels, so the
+                // replaced bitmap is released.
+                if (m_bitimage != null)
+                    m_bitimage.Dispose();
                 m_bitimage = bitmap;
             }
 

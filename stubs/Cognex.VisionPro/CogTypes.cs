@@ -25,9 +25,10 @@ namespace Cognex.VisionPro
     {
         readonly Bitmap bitmap;
 
+        /// <summary>The image holds its own copy of the bitmap's pixels.</summary>
         public CogImage8Grey(Bitmap bitmap)
         {
-            this.bitmap = bitmap;
+            this.bitmap = bitmap.Clone(new Rectangle(Point.Empty, bitmap.Size), bitmap.PixelFormat);
         }
 
         public Bitmap ToBitmap()
@@ -37,7 +38,7 @@ namespace Cognex.VisionPro
 
         public CogImage8Grey Copy()
         {
-            return new CogImage8Grey(bitmap.Clone(new Rectangle(Point.Empty, bitmap.Size), bitmap.PixelFormat));
+            return new CogImage8Grey(bitmap);
         }
     }
 
@@ -46,9 +47,10 @@ namespace Cognex.VisionPro
     {
         readonly Bitmap bitmap;
 
+        /// <summary>The image holds its own copy of the bitmap's pixels.</summary>
         public CogImage24PlanarColor(Bitmap bitmap)
         {
-            this.bitmap = bitmap;
+            this.bitmap = bitmap.Clone(new Rectangle(Point.Empty, bitmap.Size), bitmap.PixelFormat);
         }
 
         public Bitmap ToBitmap()
@@ -58,7 +60,7 @@ namespace Cognex.VisionPro
 
         public CogImage24PlanarColor Copy(CogImageCopyModeConstants mode)
         {
-            return new CogImage24PlanarColor(bitmap.Clone(new Rectangle(Point.Empty, bitmap.Size), bitmap.PixelFormat));
+            return new CogImage24PlanarColor(bitmap);
         }
     }
 
