@@ -2,7 +2,7 @@
  * Stand-in for the camera SDK (BrileLinBase.dll and BrileLin.dll), which is not on these machines.
  * It is not the SDK: it simulates a few cameras so that every call of ObvaRixNet can run.
  * Shared between the two libraries: BrileLin.dll is linked against BrileLinBase.dll, so both see
- * one set of devices. Layouts follow Marshal.SizeOf of the C# structs in 001_ObvaRixNet.
+ * one set of devices. Layouts follow Marshal.SizeOf of the C# structs in ObvaRixNet.
  */
 #ifndef BRILELIN_STUB_H
 #define BRILELIN_STUB_H
