@@ -913,7 +913,7 @@ namespace BrileLinAcqTool
             {
                 m_bDeviceReady = false;
 
-                return 100100005;
+                return BrileLinBase.BRILELIN_E_ENUM_DEVICES_FAILED;
             }
 
             for (int i = 0; i < m_stDevList.uCount; ++i)
@@ -971,7 +971,7 @@ namespace BrileLinAcqTool
             // OpenDevice requires a discovered list and a valid index.
             if (m_currentCamIndex == -1 || m_stDevList.uCount == 0)
             {
-                return 100100004;
+                return BrileLinBase.BRILELIN_E_UNKNOWN;
             }
             string sn, name;
             if (m_stDevList.astDevInfo[m_currentCamIndex].eTLType == BrileLinBase.BrileLinTLType.BRILELIN_TL_GIGE)
@@ -1044,10 +1044,10 @@ namespace BrileLinAcqTool
         public uint CloseDevice()
         {
             if (!m_bDeviceOpened)
-                return 100100016;
+                return BrileLinBase.BRILELIN_E_NOT_OPEN;
 
             if (m_sn == null || m_sn == "")
-                return 100100016;
+                return BrileLinBase.BRILELIN_E_NOT_OPEN;
 
 
             // Other instances still use this camera, so only the count drops and the device stays
