@@ -192,7 +192,7 @@ namespace BrileLinAcqTool
                     m_cntmap[sn]++;
                     return;
                 }
-                uint nRet = ((BrileLinBase)m_currentDev).CreateDevice(ref stDevInfo);
+                uint nRet = m_currentDev.CreateDevice(ref stDevInfo);
                 uint nRet2 = m_currentDev.OpenDevice();
 
                 // The search stops once both create and open return 0, and the handle is registered
@@ -599,7 +599,7 @@ namespace BrileLinAcqTool
                     mp_gain.max = (uint)floatValicType.dMax;
                     mp_gain.min = (uint)floatValicType.dMin;
                     // A reported increment of 0 is replaced by 0.1, so the step is never zero.
-                    mp_gain.step = floatValicType.dInc == 0 ? (float)0.1 : (float)floatValicType.dInc;
+                    mp_gain.step = floatValicType.dInc == 0 ? 0.1f : (float)floatValicType.dInc;
                     m_currenGain = (float)floatValicType.dVal;
                     break;
                 }
@@ -607,7 +607,7 @@ namespace BrileLinAcqTool
                 {
                     mp_gain.max = (uint)intValicType.llMax;
                     mp_gain.min = (uint)intValicType.llMin;
-                    mp_gain.step = intValicType.llInc == 0 ? (float)0.1 : intValicType.llInc;
+                    mp_gain.step = intValicType.llInc == 0 ? 0.1f : intValicType.llInc;
                     m_currenGain = intValicType.llVal;
                     break;
                 }
@@ -694,7 +694,7 @@ namespace BrileLinAcqTool
                     nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
                     if (nRet != 0) continue;
 
-                    m_fps = (i == 3) ? (float)floatValicType.dVal / (float)m_height : (float)floatValicType.dVal;
+                    m_fps = (i == 3) ? (float)floatValicType.dVal / m_height : (float)floatValicType.dVal;
                     break;
                 }
                 else
@@ -997,7 +997,7 @@ namespace BrileLinAcqTool
             }
             else
             {
-                nRet = ((BrileLinBase)m_currentDev).CreateDevice(ref m_stDevList.astDevInfo[m_currentCamIndex]);
+                nRet = m_currentDev.CreateDevice(ref m_stDevList.astDevInfo[m_currentCamIndex]);
                 if (nRet != 0)
                     return nRet;
 
@@ -1066,7 +1066,7 @@ namespace BrileLinAcqTool
                     if (nRet != 0)
                         return nRet;
 
-                    nRet = ((BrileLinBase)m_currentDev).DeleteDevice();
+                    nRet = m_currentDev.DeleteDevice();
                     if (nRet != 0)
                         return nRet;
                 }

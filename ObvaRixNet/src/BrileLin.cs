@@ -501,7 +501,7 @@ namespace ObvaRix.Net
 
                         BitmapData bitmapData =
                             bitmap.LockBits(
-                            new Rectangle((Int32)0, (Int32)0, (Int32)width, (Int32)height),
+                            new Rectangle(0, 0, (Int32)width, (Int32)height),
                             ImageLockMode.WriteOnly,
                             PixelFormat.Format8bppIndexed
                             );
@@ -561,7 +561,7 @@ namespace ObvaRix.Net
 
                             BitmapData bitmapData =
                                 bitmap.LockBits(
-                                new Rectangle((Int32)0, (Int32)0, (Int32)width, (Int32)height),
+                                new Rectangle(0, 0, (Int32)width, (Int32)height),
                                 ImageLockMode.WriteOnly,
                                 PixelFormat.Format24bppRgb
                                 );

@@ -828,7 +828,7 @@ namespace ObvaRix.Net
                 public byte[] stGigEInfo { get { return stCXPInfo; } }                      ///< chinese GigE设备信息             \~english GigE device information
                 public byte[] stUsb3Info { get { return stCXPInfo; } }                      ///< chinese Usb3设备信息             \~english Usb3 device information
                 public byte[] stCLInfo { get { return stCXPInfo; } }                        ///< chinese CL设备信息               \~english CameraLink device information
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)2048)]
+                [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2048)]
                 public byte[] stCXPInfo;                       ///< chinese CXP设备信息              \~english CoaXPress device information
             } ;
             public SciDeviceInfoUnion unDevInfo;
