@@ -576,9 +576,7 @@ namespace BrileLinAcqTool
         /// </summary>
         private string I4tos(uint ip)
         {
-            IPAddress ipa = new IPAddress(ip);
-            string ipstring = ipa.ToString();
-            return ipstring;
+            return new IPAddress(ip).ToString();
         }
         public uint GetGain()
         {
@@ -707,10 +705,7 @@ namespace BrileLinAcqTool
         }
         public uint SetWidth()
         {
-            uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Width", m_width);
-
-            return nRet;
+            return m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Width", m_width);
         }
         public uint GetWidth()
         {
@@ -727,10 +722,7 @@ namespace BrileLinAcqTool
         }
         public uint SetHeight()
         {
-            uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Height", m_height);
-
-            return nRet;
+            return m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Height", m_height);
         }
 
         public uint GetHeight()
@@ -748,10 +740,7 @@ namespace BrileLinAcqTool
         }
         public uint SetOffsetX()
         {
-            uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetX", m_offsetx);
-
-            return nRet;
+            return m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetX", m_offsetx);
         }
         public uint GetOffsetX()
         {
@@ -769,10 +758,7 @@ namespace BrileLinAcqTool
 
         public uint SetOffsetY()
         {
-            uint nRet = 0;
-            nRet = m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetY", m_offsety);
-
-            return nRet;
+            return m_currentDev.SetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetY", m_offsety);
         }
 
         public uint GetOffsetY()
@@ -791,10 +777,7 @@ namespace BrileLinAcqTool
         }
         public uint SetTriggerSelector()
         {
-            uint nRet = 0;
-            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSelector", m_TriggerSelector);
-
-            return nRet;
+            return m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSelector", m_TriggerSelector);
         }
         public uint GetTriggerSelector()
         {
@@ -816,10 +799,8 @@ namespace BrileLinAcqTool
         }
         public uint SetTriggerMode()
         {
-            uint nRet = 0;
             // TriggerMode 1 maps to "On"; any other value maps to "Off".
-            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerMode", m_TriggerMode == 1 ? "On" : "Off");
-            return nRet;
+            return m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerMode", m_TriggerMode == 1 ? "On" : "Off");
         }
         public uint GetTriggerMode()
         {
@@ -841,10 +822,7 @@ namespace BrileLinAcqTool
         }
         public uint SetTriggerSource()
         {
-            uint nRet = 0;
-            nRet = m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSource", m_TriggerSource);
-
-            return nRet;
+            return m_currentDev.SetNodeEnumValueByStringEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSource", m_TriggerSource);
         }
         public uint GetTriggerSource()
         {
@@ -866,21 +844,15 @@ namespace BrileLinAcqTool
         }
         public uint GetTimeOut()
         {
-            uint nRet = m_currentDev.GetGrabTimeout(ref m_timeout);
-
-            return nRet;
+            return m_currentDev.GetGrabTimeout(ref m_timeout);
         }
         public uint SetTimeOut()
         {
-            uint nRet = m_currentDev.SetGrabTimeout(m_timeout);
-
-            return nRet;
+            return m_currentDev.SetGrabTimeout(m_timeout);
         }
         public uint SetTriggerCommand()
         {
-            uint nRet = m_currentDev.SetNodeCommandValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSoftware");
-
-            return nRet;
+            return m_currentDev.SetNodeCommandValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSoftware");
         }
 
         #endregion
@@ -1224,13 +1196,10 @@ namespace BrileLinAcqTool
         /// </summary>
         private uint SetRuningParam()
         {
-            uint nRet = 0;
-
-            nRet = SetExposureTime();
+            uint nRet = SetExposureTime();
             if (nRet != 0) return nRet;
 
-            nRet = SetGain();
-            return nRet;
+            return SetGain();
         }
         #endregion
     }
