@@ -485,7 +485,7 @@ namespace BrileLinAcqTool
             // gain between this tool's settings and its frame.
             lock (cameraLock)
             {
-                nRet = SetRuningParam();
+                nRet = SetRunningParam();
                 if (nRet != 0)
                 {
                     message = "Set Params Fail:  " + nRet.ToString();
@@ -574,7 +574,7 @@ namespace BrileLinAcqTool
         /// <summary>
         /// Formats the camera's 32-bit address field with IPAddress for display in the device list.
         /// </summary>
-        private string I4tos(uint ip)
+        private string IpToString(uint ip)
         {
             return new IPAddress(ip).ToString();
         }
@@ -586,27 +586,27 @@ namespace BrileLinAcqTool
             uint nRet = 0;
             for (int i = 0; i < node.Count(); i++)
             {
-                BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValicType);
+                BrileLinBase.BrileLinNodeIntVal intValue = new BrileLinBase.BrileLinNodeIntVal();
+                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValue);
                 if (nRet != 0)
                 {
-                    BrileLinBase.BrileLinNodeFloatVal floatValicType = new BrileLinBase.BrileLinNodeFloatVal();
-                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
+                    BrileLinBase.BrileLinNodeFloatVal floatValue = new BrileLinBase.BrileLinNodeFloatVal();
+                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValue);
                     if (nRet != 0) continue;
 
-                    mp_gain.max = (uint)floatValicType.dMax;
-                    mp_gain.min = (uint)floatValicType.dMin;
+                    mp_gain.max = (uint)floatValue.dMax;
+                    mp_gain.min = (uint)floatValue.dMin;
                     // A reported increment of 0 is replaced by 0.1, so the step is never zero.
-                    mp_gain.step = floatValicType.dInc == 0 ? 0.1f : (float)floatValicType.dInc;
-                    m_currenGain = (float)floatValicType.dVal;
+                    mp_gain.step = floatValue.dInc == 0 ? 0.1f : (float)floatValue.dInc;
+                    m_currenGain = (float)floatValue.dVal;
                     break;
                 }
                 else
                 {
-                    mp_gain.max = (uint)intValicType.llMax;
-                    mp_gain.min = (uint)intValicType.llMin;
-                    mp_gain.step = intValicType.llInc == 0 ? 0.1f : intValicType.llInc;
-                    m_currenGain = intValicType.llVal;
+                    mp_gain.max = (uint)intValue.llMax;
+                    mp_gain.min = (uint)intValue.llMin;
+                    mp_gain.step = intValue.llInc == 0 ? 0.1f : intValue.llInc;
+                    m_currenGain = intValue.llVal;
                     break;
                 }
             }
@@ -636,26 +636,26 @@ namespace BrileLinAcqTool
             uint nRet = 0;
             for (int i = 0; i < node.Count(); i++)
             {
-                BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValicType);
+                BrileLinBase.BrileLinNodeIntVal intValue = new BrileLinBase.BrileLinNodeIntVal();
+                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValue);
                 if (nRet != 0)
                 {
-                    BrileLinBase.BrileLinNodeFloatVal floatValicType = new BrileLinBase.BrileLinNodeFloatVal();
-                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
+                    BrileLinBase.BrileLinNodeFloatVal floatValue = new BrileLinBase.BrileLinNodeFloatVal();
+                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValue);
                     if (nRet != 0) continue;
 
-                    mp_exposuretime.max = (uint)floatValicType.dMax;
-                    mp_exposuretime.min = (uint)floatValicType.dMin;
-                    mp_exposuretime.step = (float)floatValicType.dInc;
-                    m_currenExposureTime = (float)floatValicType.dVal;
+                    mp_exposuretime.max = (uint)floatValue.dMax;
+                    mp_exposuretime.min = (uint)floatValue.dMin;
+                    mp_exposuretime.step = (float)floatValue.dInc;
+                    m_currenExposureTime = (float)floatValue.dVal;
                     break;
                 }
                 else
                 {
-                    mp_exposuretime.max = (uint)intValicType.llMax;
-                    mp_exposuretime.min = (uint)intValicType.llMin;
-                    mp_exposuretime.step = intValicType.llInc;
-                    m_currenExposureTime = intValicType.llVal;
+                    mp_exposuretime.max = (uint)intValue.llMax;
+                    mp_exposuretime.min = (uint)intValue.llMin;
+                    mp_exposuretime.step = intValue.llInc;
+                    m_currenExposureTime = intValue.llVal;
                     break;
                 }
             }
@@ -684,20 +684,20 @@ namespace BrileLinAcqTool
             uint nRet = 0;
             for (int i = 0; i < node.Count(); i++)
             {
-                BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValicType);
+                BrileLinBase.BrileLinNodeIntVal intValue = new BrileLinBase.BrileLinNodeIntVal();
+                nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref intValue);
                 if (nRet != 0)
                 {
-                    BrileLinBase.BrileLinNodeFloatVal floatValicType = new BrileLinBase.BrileLinNodeFloatVal();
-                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValicType);
+                    BrileLinBase.BrileLinNodeFloatVal floatValue = new BrileLinBase.BrileLinNodeFloatVal();
+                    nRet = m_currentDev.GetNodeFloatValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, node[i], ref floatValue);
                     if (nRet != 0) continue;
 
-                    m_fps = (i == 3) ? (float)floatValicType.dVal / m_height : (float)floatValicType.dVal;
+                    m_fps = (i == 3) ? (float)floatValue.dVal / m_height : (float)floatValue.dVal;
                     break;
                 }
                 else
                 {
-                    m_fps = (i == 3) ? intValicType.llVal / m_height : intValicType.llVal;
+                    m_fps = (i == 3) ? intValue.llVal / m_height : intValue.llVal;
                     break;
                 }
             }
@@ -709,14 +709,14 @@ namespace BrileLinAcqTool
         }
         public uint GetWidth()
         {
-            BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Width", ref intValicType);
+            BrileLinBase.BrileLinNodeIntVal intValue = new BrileLinBase.BrileLinNodeIntVal();
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Width", ref intValue);
             if (nRet == 0)
             {
-                m_width = intValicType.llVal;
-                mp_width.max = (uint)intValicType.llMax;
-                mp_width.min = (uint)intValicType.llMin;
-                mp_width.step = intValicType.llInc;
+                m_width = intValue.llVal;
+                mp_width.max = (uint)intValue.llMax;
+                mp_width.min = (uint)intValue.llMin;
+                mp_width.step = intValue.llInc;
             }
             return nRet;
         }
@@ -727,14 +727,14 @@ namespace BrileLinAcqTool
 
         public uint GetHeight()
         {
-            BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Height", ref intValicType);
+            BrileLinBase.BrileLinNodeIntVal intValue = new BrileLinBase.BrileLinNodeIntVal();
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "Height", ref intValue);
             if (nRet == 0)
             {
-                mp_height.max = (uint)intValicType.llMax;
-                mp_height.min = (uint)intValicType.llMin;
-                mp_height.step = intValicType.llInc;
-                m_height = intValicType.llVal;
+                mp_height.max = (uint)intValue.llMax;
+                mp_height.min = (uint)intValue.llMin;
+                mp_height.step = intValue.llInc;
+                m_height = intValue.llVal;
             }
             return nRet;
         }
@@ -744,14 +744,14 @@ namespace BrileLinAcqTool
         }
         public uint GetOffsetX()
         {
-            BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetX", ref intValicType);
+            BrileLinBase.BrileLinNodeIntVal intValue = new BrileLinBase.BrileLinNodeIntVal();
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetX", ref intValue);
             if (nRet == 0)
             {
-                mp_offsetx.max = (uint)intValicType.llMax;
-                mp_offsetx.min = (uint)intValicType.llMin;
-                mp_offsetx.step = intValicType.llInc;
-                m_offsetx = intValicType.llVal;
+                mp_offsetx.max = (uint)intValue.llMax;
+                mp_offsetx.min = (uint)intValue.llMin;
+                mp_offsetx.step = intValue.llInc;
+                m_offsetx = intValue.llVal;
             }
             return nRet;
         }
@@ -763,14 +763,14 @@ namespace BrileLinAcqTool
 
         public uint GetOffsetY()
         {
-            BrileLinBase.BrileLinNodeIntVal intValicType = new BrileLinBase.BrileLinNodeIntVal();
-            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetY", ref intValicType);
+            BrileLinBase.BrileLinNodeIntVal intValue = new BrileLinBase.BrileLinNodeIntVal();
+            uint nRet = m_currentDev.GetNodeIntValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "OffsetY", ref intValue);
             if (nRet == 0)
             {
-                mp_offsety.max = (uint)intValicType.llMax;
-                mp_offsety.min = (uint)intValicType.llMin;
-                mp_offsety.step = intValicType.llInc;
-                m_offsety = intValicType.llVal;
+                mp_offsety.max = (uint)intValue.llMax;
+                mp_offsety.min = (uint)intValue.llMin;
+                mp_offsety.step = intValue.llInc;
+                m_offsety = intValue.llVal;
             }
 
             return nRet;
@@ -782,18 +782,18 @@ namespace BrileLinAcqTool
         public uint GetTriggerSelector()
         {
             m_trisellist.Clear();
-            BrileLinBase.BrileLinNodeEnumVal enumValicType = new BrileLinBase.BrileLinNodeEnumVal();
-            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSelector", ref enumValicType);
+            BrileLinBase.BrileLinNodeEnumVal enumValue = new BrileLinBase.BrileLinNodeEnumVal();
+            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSelector", ref enumValue);
             if (nRet != 0)
                 return nRet;
 
-            for (int i = 0; i < enumValicType.uItemCount; i++)
+            for (int i = 0; i < enumValue.uItemCount; i++)
             {
-                m_trisellist.Add(enumValicType.astItems[i].acDesc);
+                m_trisellist.Add(enumValue.astItems[i].acDesc);
                 // The entry whose value matches the current value becomes the selected trigger
                 // selector. All descriptions are listed for the editor.
-                if (enumValicType.llVal == enumValicType.astItems[i].llVal)
-                    m_TriggerSelector = enumValicType.astItems[i].acDesc;
+                if (enumValue.llVal == enumValue.astItems[i].llVal)
+                    m_TriggerSelector = enumValue.astItems[i].acDesc;
             }
             return nRet;
         }
@@ -804,16 +804,16 @@ namespace BrileLinAcqTool
         }
         public uint GetTriggerMode()
         {
-            BrileLinBase.BrileLinNodeEnumVal enumValicType = new BrileLinBase.BrileLinNodeEnumVal();
-            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerMode", ref enumValicType);
+            BrileLinBase.BrileLinNodeEnumVal enumValue = new BrileLinBase.BrileLinNodeEnumVal();
+            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerMode", ref enumValue);
             if (nRet != 0)
                 return nRet;
-            for (int i = 0; i < enumValicType.uItemCount; i++)
+            for (int i = 0; i < enumValue.uItemCount; i++)
             {
-                if (enumValicType.llVal == enumValicType.astItems[i].llVal)
+                if (enumValue.llVal == enumValue.astItems[i].llVal)
                 {
                     // Only the description "On" maps to 1; every other entry maps to 0.
-                    m_TriggerMode = (enumValicType.astItems[i].acDesc == "On") ? 1 : 0;
+                    m_TriggerMode = (enumValue.astItems[i].acDesc == "On") ? 1 : 0;
                     break;
                 }
             }
@@ -827,18 +827,18 @@ namespace BrileLinAcqTool
         public uint GetTriggerSource()
         {
             m_trisourcelist.Clear();
-            BrileLinBase.BrileLinNodeEnumVal enumValicType = new BrileLinBase.BrileLinNodeEnumVal();
-            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSource", ref enumValicType);
+            BrileLinBase.BrileLinNodeEnumVal enumValue = new BrileLinBase.BrileLinNodeEnumVal();
+            uint nRet = m_currentDev.GetNodeEnumValueEx(BrileLinBase.BrileLinXmlType.BRILELIN_XML_CAMERA, "TriggerSource", ref enumValue);
             if (nRet != 0)
                 return nRet;
 
-            for (int i = 0; i < enumValicType.uItemCount; i++)
+            for (int i = 0; i < enumValue.uItemCount; i++)
             {
-                m_trisourcelist.Add(enumValicType.astItems[i].acDesc);
+                m_trisourcelist.Add(enumValue.astItems[i].acDesc);
                 // The entry whose value matches the current value becomes the selected trigger
                 // source.
-                if (enumValicType.llVal == enumValicType.astItems[i].llVal)
-                    m_TriggerSource = enumValicType.astItems[i].acDesc;
+                if (enumValue.llVal == enumValue.astItems[i].llVal)
+                    m_TriggerSource = enumValue.astItems[i].acDesc;
             }
             return nRet;
         }
@@ -866,7 +866,7 @@ namespace BrileLinAcqTool
             // Remember the selected entry's display name so the selection can be found again after
             // the list is rebuilt. The name includes the list position and, for GigE, the IP. A
             // camera that moved position or address therefore no longer matches and gives -1.
-            var tmpstring = m_devnamelist.Count != 0 ? m_devnamelist[m_currentCamIndex] : "";
+            var selectedName = m_devnamelist.Count != 0 ? m_devnamelist[m_currentCamIndex] : "";
             m_devnamelist.Clear();
 
             // Fills m_stDevList, which OpenDevice indexes with m_currentCamIndex. OpenDevice
@@ -898,7 +898,7 @@ namespace BrileLinAcqTool
                     BrileLinBase.BrileLinGigEInfo info = (BrileLinBase.BrileLinGigEInfo)BrileLinBase.ByteToStruct(stDevInfo.unDevInfo.stGigEInfo, typeof(BrileLinBase.BrileLinGigEInfo));
                     string model = info.aucModelName;
                     string sn = info.aucSerialNumber;
-                    string ip = I4tos(info.uDeviceIp);
+                    string ip = IpToString(info.uDeviceIp);
 
                     String devname = string.Format("[{0}] GigE: {1}({2})----[{3}]", i, model, sn, ip);
 
@@ -915,11 +915,11 @@ namespace BrileLinAcqTool
                     m_devnamelist.Add(devname);
                 }
             }
-            m_currentCamIndex = m_devnamelist.IndexOf(tmpstring);
+            m_currentCamIndex = m_devnamelist.IndexOf(selectedName);
 
             // The previously selected camera is no longer listed, so acquisition on it is stopped
             // and it is closed before the selection falls back to the first device.
-            if (tmpstring != "" && m_currentCamIndex == -1)
+            if (selectedName != "" && m_currentCamIndex == -1)
             {
                 StopGrab();
                 CloseDevice();
@@ -1062,7 +1062,7 @@ namespace BrileLinAcqTool
             if (nRet != 0) return nRet;
 
             // Exposure and gain are written before acquisition starts.
-            SetRuningParam();
+            SetRunningParam();
 
             nRet = m_currentDev.StartGrabbing();
             if (nRet != 0)
@@ -1136,12 +1136,12 @@ namespace BrileLinAcqTool
             if (nRet != 0) return 1;
 
             // Unmanaged buffer, released below whether or not the second conversion succeeds.
-            IntPtr ptextbuffer = Marshal.AllocHGlobal((int)nConvertedSize);
-            nRet = BrileLin.PayloadConvertImage(ref stInfo.stImgProperties, imagedata, ePixel, true, ptextbuffer, ref nConvertedSize);
+            IntPtr pConvertedBuffer = Marshal.AllocHGlobal((int)nConvertedSize);
+            nRet = BrileLin.PayloadConvertImage(ref stInfo.stImgProperties, imagedata, ePixel, true, pConvertedBuffer, ref nConvertedSize);
             if (nRet == 0)
             {
-                byte[] Rgb8Data = new byte[nConvertedSize];
-                Marshal.Copy(ptextbuffer, Rgb8Data, 0, (int)nConvertedSize);
+                byte[] convertedBytes = new byte[nConvertedSize];
+                Marshal.Copy(pConvertedBuffer, convertedBytes, 0, (int)nConvertedSize);
 
                 Bitmap bitmap = new Bitmap((int)nWidth, (int)nHeight, m_ismono ? PixelFormat.Format8bppIndexed : PixelFormat.Format24bppRgb);
 
@@ -1149,7 +1149,7 @@ namespace BrileLinAcqTool
                 // Copied a row at a time, since each bitmap row is padded to a multiple of 4 bytes.
                 int nRowSize = (int)nWidth * (m_ismono ? 1 : 3);
                 for (int y = 0; y < (int)nHeight; y++)
-                    Marshal.Copy(Rgb8Data, y * nRowSize, data.Scan0 + y * data.Stride, nRowSize);
+                    Marshal.Copy(convertedBytes, y * nRowSize, data.Scan0 + y * data.Stride, nRowSize);
                 bitmap.UnlockBits(data);
 
                 // An 8bpp indexed bitmap does not start with a grey palette, so entries 0 to 255
@@ -1172,7 +1172,7 @@ namespace BrileLinAcqTool
                 m_bitimage = bitmap;
             }
 
-            Marshal.FreeHGlobal(ptextbuffer);
+            Marshal.FreeHGlobal(pConvertedBuffer);
             return nRet;
         }
 
@@ -1194,7 +1194,7 @@ namespace BrileLinAcqTool
         /// Exposure is written before gain. Gain is skipped if writing exposure fails, and that
         /// error code is returned.
         /// </summary>
-        private uint SetRuningParam()
+        private uint SetRunningParam()
         {
             uint nRet = SetExposureTime();
             if (nRet != 0) return nRet;

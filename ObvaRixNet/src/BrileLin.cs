@@ -431,13 +431,13 @@ namespace ObvaRix.Net
 
 
             Boolean bComplete = attr.bIsComplete;
-            BrileLinPayloadMode eaPayloadMode = attr.ePayloadMode;
+            BrileLinPayloadMode payloadMode = attr.ePayloadMode;
             BrileLinPixelType pixelType = attr.stImgProperties.ePixelType;
             UInt64 width = attr.stImgProperties.ullWidth;
             UInt64 height = attr.stImgProperties.ullHeight;
 
             // only for 2D image
-            if (false == bComplete || eaPayloadMode != BrileLinPayloadMode.BRILELIN_PAYLOAD_MODE_2D)
+            if (false == bComplete || payloadMode != BrileLinPayloadMode.BRILELIN_PAYLOAD_MODE_2D)
             {
                 return BRILELIN_E_UNKNOWN;
             }

@@ -1015,22 +1015,22 @@ namespace ObvaRix.Net
         /// <returns></returns>
         public static UInt32 DiscoveryDevices(UInt32 tlType, ref BrileLinDevInfoList devInfos)
         {
-            IntPtr pNode = IntPtr.Zero;
+            IntPtr pDevInfoList = IntPtr.Zero;
             // The buffer holds the whole fixed-size list: each BrileLinDevInfo is 4 + 4 + 256 +
             // 2048 (largest union member) = 2312 bytes, times 256 entries = 591872 bytes, plus 4
             // for uCount = 591876 bytes. The native call writes into it, so it must be at least
             // this large.
-            int NodeSize = Marshal.SizeOf(typeof(BrileLinDevInfoList));
+            int devInfoListSize = Marshal.SizeOf(typeof(BrileLinDevInfoList));
             UInt32 nRet = 0;
 
             try
             {
                 // AllocHGlobal throws OutOfMemoryException on failure instead of returning zero.
-                // In that case pNode stays IntPtr.Zero and the finally block skips the free.
-                pNode = Marshal.AllocHGlobal(NodeSize);
+                // In that case pDevInfoList stays IntPtr.Zero and the finally block skips the free.
+                pDevInfoList = Marshal.AllocHGlobal(devInfoListSize);
                 // tlType is a bit mask of BrileLinTLType values. For example, BRILELIN_TL_GIGE |
                 // BRILELIN_TL_USB3 = 0x0003 asks for both transport types in a single call.
-                nRet = BrileLinDiscoverDevices(tlType, pNode);
+                nRet = BrileLinDiscoverDevices(tlType, pDevInfoList);
                 // devInfos is overwritten only on success. On any error code the caller's previous
                 // list, count included, is kept as it was.
                 if (nRet == BrileLinBase.BRILELIN_OK)
@@ -1038,16 +1038,16 @@ namespace ObvaRix.Net
                     // Only the first uCount entries of astDevInfo hold devices. The remaining
                     // entries, up to 256, are whatever the native side left in the unzeroed
                     // buffer.
-                    devInfos = (BrileLinDevInfoList)Marshal.PtrToStructure(pNode, typeof(BrileLinDevInfoList));
+                    devInfos = (BrileLinDevInfoList)Marshal.PtrToStructure(pDevInfoList, typeof(BrileLinDevInfoList));
                 }
             }
             finally
             {
                 // The buffer is freed on both the success and the exception path. The marshalled
                 // copy in devInfos does not point into it, so freeing here is safe.
-                if (pNode != IntPtr.Zero)
+                if (pDevInfoList != IntPtr.Zero)
                 {
-                    Marshal.FreeHGlobal(pNode);
+                    Marshal.FreeHGlobal(pDevInfoList);
                 }
             }
 
@@ -1248,12 +1248,12 @@ namespace ObvaRix.Net
             Marshal.Copy(bytes, 0, structPtr, size);
 
             //将内存空间转换为目标结构体
-            Object ojb = Marshal.PtrToStructure(structPtr, type);
+            Object obj = Marshal.PtrToStructure(structPtr, type);
             //释放内存空间
             Marshal.FreeHGlobal(structPtr);
             // The returned object is boxed. Casting it to the wrong struct type throws
             // InvalidCastException.
-            return ojb;
+            return obj;
         }
 
         /// <summary>
