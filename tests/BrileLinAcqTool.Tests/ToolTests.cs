@@ -42,7 +42,7 @@ namespace BrileLinAcqTool.Tests
 
         Control Edit(BrileLinAcq tool)
         {
-            // TypeDescriptor hands out one shared editor per type (see T10): each test makes its own.
+            // TypeDescriptor hands out one shared editor per type: each test makes its own.
             var editor = new SciToolEditV2 { Subject = tool };
             var form = new Form();
             form.Controls.Add(editor);
@@ -88,7 +88,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T1_discovery_lists_the_cameras_and_keeps_the_selection()
+        public void Discovery_lists_the_cameras_and_keeps_the_selection()
         {
             var tool = NewTool();
             var editor = Edit(tool);
@@ -104,7 +104,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T2_open_reads_the_settings_and_shares_one_handle_per_serial()
+        public void Open_reads_the_settings_and_shares_one_handle_per_serial()
         {
             var tool = NewTool();
             var editor = OpenCamera(tool, GigE);
@@ -127,7 +127,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T3_settings_are_written_to_the_camera_and_refusals_shown()
+        public void Settings_are_written_to_the_camera_and_refusals_shown()
         {
             var tool = NewTool();
             var editor = OpenCamera(tool, GigE);
@@ -168,7 +168,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T4_run_once_gives_the_output_image_and_is_rejected_without_a_camera()
+        public void Run_once_gives_the_output_image_and_is_rejected_without_a_camera()
         {
             var tool = NewTool();
             var editor = Edit(tool);
@@ -239,7 +239,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T5_live_acquisition_runs_on_the_grab_thread_until_stopped()
+        public void Live_acquisition_runs_on_the_grab_thread_until_stopped()
         {
             var tool = NewTool();
             var editor = OpenCamera(tool, GigE);
@@ -260,7 +260,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T6_close_is_counted_per_serial_and_dispose_closes()
+        public void Close_is_counted_per_serial_and_dispose_closes()
         {
             var first = NewTool();
             var editor = OpenCamera(first, GigE);
@@ -281,7 +281,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T7_saved_tool_loads_with_its_settings_and_image()
+        public void Saved_tool_loads_with_its_settings_and_image()
         {
             var tool = NewTool();
             var editor = OpenCamera(tool, Colour);
@@ -302,7 +302,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T8_clone_copies_the_tool()
+        public void Clone_copies_the_tool()
         {
             var tool = NewTool();
             OpenCamera(tool, GigE);
@@ -315,7 +315,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T9_records_hold_the_input_and_output_images()
+        public void Records_hold_the_input_and_output_images()
         {
             var tool = NewTool();
             OpenCamera(tool, GigE);
@@ -329,7 +329,7 @@ namespace BrileLinAcqTool.Tests
         }
 
         [Fact]
-        public void T10_editor_is_the_tools_editor_and_shows_failures()
+        public void Editor_is_the_tools_editor_and_shows_failures()
         {
             var tool = NewTool();
             Assert.IsType<SciToolEditV2>(TypeDescriptor.GetEditor(tool, typeof(Control)));

@@ -77,7 +77,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L1_versions_and_log_path()
+        public void Versions_and_log_path()
         {
             Assert.NotEqual(0u, BrileLin.GetSDKVersion());
             Assert.NotEqual(0u, GetDriverVersion());
@@ -88,7 +88,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L2_discovery_by_mask_and_each_transports_info()
+        public void Discovery_by_mask_and_each_transports_info()
         {
             var list = new BrileLinDevInfoList();
             Assert.Equal(BRILELIN_OK, DiscoveryDevices(GigE | Usb3, ref list));
@@ -136,7 +136,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L3_gige_address_changes_by_serial()
+        public void Gige_address_changes_by_serial()
         {
             string before = IpOf(Find(GigE, 0));
             try
@@ -159,7 +159,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L4_device_life_cycle_and_wrong_states()
+        public void Device_life_cycle_and_wrong_states()
         {
             var dev = new BrileLin();
             var info = Find(GigE, 0);
@@ -193,7 +193,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L5_acquisition()
+        public void Acquisition()
         {
             var dev = Open(GigE);
             var strategy = BrileLinGrabStrategy.BRILELIN_GRABSTRATEGY_ONEBYONE;
@@ -256,7 +256,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L6_camera_parameters_of_each_type_and_tree()
+        public void Camera_parameters_of_each_type_and_tree()
         {
             var dev = Open(GigE);
             var i = new BrileLinNodeIntVal();
@@ -357,7 +357,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L7_features_save_and_load()
+        public void Features_save_and_load()
         {
             var dev = Open(GigE);
             string file = Path.Combine(dir, "features.txt");
@@ -389,7 +389,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L8_record_frames_to_a_file()
+        public void Record_frames_to_a_file()
         {
             var dev = Open(GigE);
             string file = Path.Combine(dir, "rec.avi");
@@ -415,7 +415,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L9_transfer_statistics_count_delivered_frames()
+        public void Transfer_statistics_count_delivered_frames()
         {
             var dev = Open(GigE);
             dev.FreePayload(GrabOne(dev));
@@ -427,7 +427,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L10_payload_properties_data_and_chunks_follow_the_camera()
+        public void Payload_properties_data_and_chunks_follow_the_camera()
         {
             var dev = Open(GigE);
             dev.SetNodeFloatValue("ExposureTime", 2500);
@@ -462,7 +462,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L11_convert_a_payloads_image()
+        public void Convert_a_payloads_image()
         {
             var dev = Open(Usb3);
             dev.SetNodeIntValue("Width", 16);
@@ -497,7 +497,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L12_payload_to_bitmap_grey_for_mono_and_24_bit_for_colour()
+        public void Payload_to_bitmap_grey_for_mono_and_24_bit_for_colour()
         {
             // widths whose rows do not fill the bitmap's stride, a multiple of four bytes
             var mono = Open(GigE);
@@ -526,7 +526,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L13_save_a_raw_image()
+        public void Save_a_raw_image()
         {
             var dev = Open(GigE);
             dev.SetNodeIntValue("Width", 40);
@@ -547,7 +547,7 @@ namespace ObvaRixNet.Tests
         }
 
         [Fact]
-        public void L14_payload_and_frame_skip_callbacks()
+        public void Payload_and_frame_skip_callbacks()
         {
             var dev = Open(GigE);
             dev.SetNodeIntValue("Height", 16);
